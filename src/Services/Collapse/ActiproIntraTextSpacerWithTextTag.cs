@@ -4,10 +4,10 @@ using ActiproSoftware.Text.Tagging;
 namespace JetBrains.Standalone.TextControl.TextControl.Services.Collapse
 {
   /// <summary>
-  /// Collapsed-region tag whose text size and baseline are measured once, at construction, with the
+  /// Spacer tag of a collapsed region whose text size and baseline are measured once, at construction, with the
   /// font current at that moment.
   /// </summary>
-  public class ActiproIntraTextSpacerWithTextTag : ICollapsedRegionTag {
+  public class ActiproIntraTextSpacerWithTextTag : IIntraTextSpacerTag {
     private readonly double myBaseline;
     private readonly object myKey;
     private readonly Size mySize;
@@ -20,7 +20,7 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.Collapse
       sizebuilder.GetTextSizes(unicodeText, out myBaseline, out mySize);
     }
 
-    #region Implementation of ICollapsedRegionTag
+    #region Implementation of IIntraTextSpacerTag
 
     public double Baseline {
       get {
