@@ -23,11 +23,11 @@ namespace JetBrains.Util.Logging
       catch (Exception e) { LogException(e); }
     }
 
-    // Runs the action; an exception is swallowed without logging.
+    // Runs the action; an exception is logged as a warning and ignored.
     public static void CatchIgnore(Action action)
     {
       try { action(); }
-      catch (Exception) { }
+      catch (Exception e) { LogMessage(LoggingLevel.WARN, "{0}", e); }
     }
   }
 }
