@@ -11,16 +11,14 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Adornments
   public class AdornmentLayerDefinition
   {
     private readonly string myKey;
-    private readonly Ordering[] myOrderings;
 
+    // The orderings place the layer among the others, which the stand-in does not draw.
     public AdornmentLayerDefinition(string key, params Ordering[] orderings)
     {
       myKey = key;
-      myOrderings = orderings;
     }
 
     public string Key { get { return myKey; } }
-    public IEnumerable<Ordering> Orderings { get { return myOrderings; } }
   }
 
   public static class AdornmentLayerDefinitions

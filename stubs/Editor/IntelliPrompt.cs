@@ -7,14 +7,10 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementa
 {
   public abstract class QuickInfoProviderBase
   {
-    private readonly string myKey;
-
     protected QuickInfoProviderBase(string key)
     {
-      myKey = key;
     }
 
-    public string Key { get { return myKey; } }
     protected abstract IEnumerable<Type> ContextTypes { get; }
     public abstract object GetContext(IHitTestResult hitTestResult);
     public abstract object GetContext(IEditorView view, int offset);

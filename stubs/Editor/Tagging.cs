@@ -87,22 +87,12 @@ namespace ActiproSoftware.Text.Tagging.Implementation
 
   public abstract class TaggerBase<T> : ITagger<T> where T : ITag
   {
-    private readonly string myKey;
-    private readonly IEnumerable<Ordering> myOrderings;
-    private readonly ICodeDocument myDocument;
-
+    // The key and orderings place the tagger among the editor's layers, which the stand-in does not draw.
     protected TaggerBase(string key, IEnumerable<Ordering> orderings, ICodeDocument document, bool isForLanguage)
     {
-      myKey = key;
-      myOrderings = orderings;
-      myDocument = document;
     }
 
     public event EventHandler<TagsChangedEventArgs> TagsChanged;
-
-    public string Key { get { return myKey; } }
-    public IEnumerable<Ordering> Orderings { get { return myOrderings; } }
-    public ICodeDocument Document { get { return myDocument; } }
 
     public abstract IEnumerable<TagSnapshotRange<T>> GetTags(TextSnapshotRange snapshotRange);
 

@@ -192,12 +192,10 @@ namespace ActiproSoftware.Text
   public interface IClassificationType
   {
     string Key { get; }
-    string Description { get; }
   }
 
   public interface ISyntaxLanguage
   {
-    string Key { get; }
     void RegisterService<T>(T service) where T : class;
     void RegisterService(object key, object service);
     T GetService<T>() where T : class;
@@ -219,19 +217,12 @@ namespace ActiproSoftware.Text.Utility
     After
   }
 
+  // Places a layer before or after the layer with the given key; the stand-in draws no layers.
   public class Ordering
   {
-    private readonly string myKey;
-    private readonly OrderPlacement myPlacement;
-
     public Ordering(string key, OrderPlacement placement)
     {
-      myKey = key;
-      myPlacement = placement;
     }
-
-    public string Key { get { return myKey; } }
-    public OrderPlacement Placement { get { return myPlacement; } }
   }
 
   public class PropertyDictionary
@@ -281,34 +272,28 @@ namespace ActiproSoftware.Text.Implementation
   public class ClassificationType : IClassificationType
   {
     private readonly string myKey;
-    private readonly string myDescription;
 
     public ClassificationType(string key, string description)
     {
       if (key == null) throw new ArgumentNullException("key");
       myKey = key;
-      myDescription = description;
     }
 
     public string Key { get { return myKey; } }
-    public string Description { get { return myDescription; } }
   }
 
   // A language is a registry of services keyed by type (or by any key object). Documents using the language hear
   // of each service registered later.
   public class SyntaxLanguage : ISyntaxLanguage
   {
-    private readonly string myKey;
     private readonly Dictionary<object, object> myServices = new Dictionary<object, object>();
 
     public SyntaxLanguage(string key)
     {
-      myKey = key;
     }
 
     internal event Action<object> ServiceRegistered;
 
-    public string Key { get { return myKey; } }
     internal object[] Services { get { return myServices.Values.ToArray(); } }
 
     public void RegisterService<T>(T service) where T : class

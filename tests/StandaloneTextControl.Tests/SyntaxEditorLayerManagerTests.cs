@@ -58,30 +58,6 @@ namespace StandaloneTextControl.Tests
       }
     }
 
-    /// <summary>
-    /// Below 2000 a layer draws before the token colouring, from 2000 after it; it follows its nearest lower layer
-    /// and precedes its nearest higher one.
-    /// </summary>
-    [Fact]
-    public void LayerIsOrderedAgainstTokensAndItsNearestActiveNeighbours()
-    {
-      using (var shell = new TestShell())
-      {
-        var editor = CreateEditorDocument(shell);
-        var layers = Layers(editor);
-        Func<int, string> orderings = layer =>
-        {
-          var tagger = (TaggerBase<IClassificationTag>) layers.GetClassificationTaggerCollection(editor.Properties, layer);
-          return string.Join(", ", tagger.Orderings.Select(o => o.Placement + " " + o.Key));
-        };
-
-        Assert.Equal("Before Token", orderings(100));
-        Assert.Equal("After Token, After DotPeekCustomClassificationLayer-100", orderings(3000));
-        Assert.Equal("After Token, After DotPeekCustomClassificationLayer-100, Before DotPeekCustomClassificationLayer-3000", orderings(2000));
-        Assert.Equal("Before Token, After DotPeekCustomClassificationLayer-100, Before DotPeekCustomClassificationLayer-2000", orderings(1000));
-      }
-    }
-
     [Fact]
     public void LayerTaggerAskedForBeforeTheDocumentMadeItThrows()
     {

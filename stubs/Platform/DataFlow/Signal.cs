@@ -63,8 +63,7 @@ namespace JetBrains.DataFlow
 
   public class InOutEventArgs<TIn, TOut> : System.EventArgs
   {
-    public InOutEventArgs(TIn @in) { In = @in; }
-    public TIn In { get; private set; }
+    public InOutEventArgs(TIn @in) { }
     public TOut Out { get; set; }
   }
 

@@ -147,7 +147,6 @@ namespace JetBrains.DocumentModel.Impl
       if (myChangeManager != null) myChangeManager.OnDocumentChanged(change);
     }
 
-    public void InsertText(int offset, string text) { ReplaceText(new TextRange(offset), text); }
 
     private void SetTextCore(string text)
     {

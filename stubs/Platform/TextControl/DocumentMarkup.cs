@@ -43,18 +43,11 @@ namespace JetBrains.TextControl.DocumentMarkup
     HighlighterAttributes GetAttributes(string attributeId);
   }
 
+  // The host's colour settings are not kept here: every id has empty attributes.
   [ShellComponent]
   public class HighlightingAttributeRegistry : IHighlightingAttributeRegistry
   {
-    private readonly Dictionary<string, HighlighterAttributes> myAttributes = new Dictionary<string, HighlighterAttributes>();
-
-    public void Register(string attributeId, HighlighterAttributes attributes) { myAttributes[attributeId] = attributes; }
-
-    public HighlighterAttributes GetAttributes(string attributeId)
-    {
-      HighlighterAttributes attributes;
-      return attributeId != null && myAttributes.TryGetValue(attributeId, out attributes) ? attributes : new HighlighterAttributes();
-    }
+    public HighlighterAttributes GetAttributes(string attributeId) { return new HighlighterAttributes(); }
   }
 
   public interface IHighlighterCustomization { }

@@ -58,8 +58,7 @@ namespace JetBrains.UI.ActionsRevised
   public class ActionGroupAttribute : Attribute
   {
     public ActionGroupAttribute(ActionGroupInsertStyles insertStyles) { InsertStyles = insertStyles; }
-    public ActionGroupAttribute(string actionId, ActionGroupInsertStyles insertStyles) : this(insertStyles) { ActionId = actionId; }
-    public string ActionId { get; private set; }
+    public ActionGroupAttribute(string actionId, ActionGroupInsertStyles insertStyles) : this(insertStyles) { }
     public ActionGroupInsertStyles InsertStyles { get; private set; }
     public int Id { get; set; }
     public string Text { get; set; }

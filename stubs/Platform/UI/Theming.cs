@@ -18,7 +18,7 @@ namespace JetBrains.UI.Theming
     IProperty<EitherColor> CreateLiveColor(Lifetime lifetime, ThemeColor color);
   }
 
-  // Colours come from the system palette; SetColor changes one and fires ColorThemeChanged.
+  // Colours come from the system palette.
   [ShellComponent]
   public class Theming : ITheming
   {
@@ -36,12 +36,6 @@ namespace JetBrains.UI.Theming
       var property = new Property<EitherColor>(lifetime, "LiveColor." + color, new EitherColor(myColors[color]));
       ColorThemeChanged.Advise(lifetime, () => property.Value = new EitherColor(myColors[color]));
       return property;
-    }
-
-    public void SetColor(ThemeColor color, System.Drawing.Color value)
-    {
-      myColors[color] = value;
-      ColorThemeChanged.Fire();
     }
   }
 }

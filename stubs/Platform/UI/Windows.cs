@@ -42,9 +42,7 @@ namespace JetBrains.UI
 
   public class NestedAnchoringRect : IAnchoringRect
   {
-    public NestedAnchoringRect(Lifetime lifetime, IAnchoringRect inner, IAnchoringRect outer) { Inner = inner; Outer = outer; }
-    public IAnchoringRect Inner { get; private set; }
-    public IAnchoringRect Outer { get; private set; }
+    public NestedAnchoringRect(Lifetime lifetime, IAnchoringRect inner, IAnchoringRect outer) { }
   }
 
   public class AvalonAnchoringRect : IAnchoringRect
@@ -223,14 +221,12 @@ namespace JetBrains.UI.ToolWindowManagement
   {
     private readonly ToolWindowManager myManager;
 
-    internal ToolWindowClass(ToolWindowManager manager, ToolWindowDescriptor descriptor) { myManager = manager; Descriptor = descriptor; }
-
-    public ToolWindowDescriptor Descriptor { get; private set; }
+    internal ToolWindowClass(ToolWindowManager manager) { myManager = manager; }
 
     // The instance stays registered for the lifetime.
     public ToolWindowInstance RegisterInstance(Lifetime lifetime, object content)
     {
-      var instance = new ToolWindowInstance(lifetime, this, content);
+      var instance = new ToolWindowInstance(lifetime, content);
       myManager.Instances.Add(instance);
       lifetime.AddAction(() => myManager.Instances.Remove(instance));
       return instance;
@@ -240,14 +236,12 @@ namespace JetBrains.UI.ToolWindowManagement
   // A tool window with its content; the host shows it while IsVisible is true.
   public class ToolWindowInstance
   {
-    internal ToolWindowInstance(Lifetime lifetime, ToolWindowClass toolWindowClass, object content)
+    internal ToolWindowInstance(Lifetime lifetime, object content)
     {
-      Class = toolWindowClass;
       Content = content;
       IsVisible = new Property<bool>(lifetime, "ToolWindow.IsVisible", false);
     }
 
-    public ToolWindowClass Class { get; private set; }
     public object Content { get; private set; }
     public IProperty<bool> IsVisible { get; private set; }
     public void Show() { IsVisible.Value = true; }
@@ -268,7 +262,7 @@ namespace JetBrains.UI.ToolWindowManagement
       get
       {
         ToolWindowClass result;
-        if (!myClasses.TryGetValue(descriptor, out result)) myClasses.Add(descriptor, result = new ToolWindowClass(this, descriptor));
+        if (!myClasses.TryGetValue(descriptor, out result)) myClasses.Add(descriptor, result = new ToolWindowClass(this));
         return result;
       }
     }
