@@ -69,10 +69,12 @@ namespace StandaloneTextControl.Tests
     {
       using (var shell = new TestShell())
       {
-        var hints = CreateHints(shell, Highlighter(0, 5, null), Highlighter(11, 17, "Second"));
+        var hints = CreateHints(shell, Highlighter(0, 5, null), Highlighter(3, 3, "Empty"), Highlighter(11, 17, "Second"));
 
         Assert.Null(hints.SyntaxEditorHintContainer.GetHint(new TextPosition(0, 2), Snapshot()));
+        // An empty highlighter gives a hint only at its own offset.
         Assert.Null(hints.SyntaxEditorHintContainer.GetHint(new TextPosition(0, 8), Snapshot()));
+        Assert.Equal("Second", hints.SyntaxEditorHintContainer.GetHint(new TextPosition(1, 2), Snapshot()).StringContent);
       }
     }
 

@@ -26,6 +26,8 @@ namespace JetBrains.Application.changes
 
     public ChangeManager(IShellLocks locks) { myLocks = locks; }
 
+    internal IEnumerable<IChangeProvider> Providers { get { return myProviders; } }
+
     public void RegisterChangeProvider(Lifetime lifetime, IChangeProvider provider)
     {
       myProviders.Add(provider);

@@ -63,7 +63,8 @@ namespace JetBrains.DataFlow
 
   public class InOutEventArgs<TIn, TOut> : System.EventArgs
   {
-    public InOutEventArgs(TIn @in) { }
+    public InOutEventArgs(TIn @in) { In = @in; }
+    public TIn In { get; private set; }
     public TOut Out { get; set; }
   }
 

@@ -18,7 +18,8 @@ namespace JetBrains.TextControl.Data
     void Add(T item);
     bool Remove(T item);
     bool Contains(T item);
-    // Items whose range intersects or touches the range; for an empty range, the items containing its offset.
+    // Items whose range intersects or touches the range; for an empty range, the items containing its offset
+    // and the empty items at that offset.
     IEnumerable<T> GetAllOverRange(TextRange range);
     void BeforeDocumentChange(DocumentChange change);
     void OnDocumentChange(DocumentChange change);
@@ -66,7 +67,7 @@ namespace JetBrains.TextControl.Data
     private static bool Overlaps(TextRange item, TextRange query)
     {
       if (query.IsEmpty)
-        return item.StartOffset <= query.StartOffset && (query.StartOffset < item.EndOffset || item.IsEmpty);
+        return item.IsEmpty ? item.StartOffset == query.StartOffset : item.StartOffset <= query.StartOffset && query.StartOffset < item.EndOffset;
       return item.StartOffset <= query.EndOffset && item.EndOffset >= query.StartOffset;
     }
 

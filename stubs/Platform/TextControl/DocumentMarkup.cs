@@ -35,6 +35,8 @@ namespace JetBrains.TextControl.DocumentMarkup
     public Color BackgroundColor { get; set; }
     public Color DarkColor { get; set; }
     public Color DarkBackgroundColor { get; set; }
+    // The colour of the highlighter's marker on the error stripe.
+    public Color ErrorStripeColor { get; set; }
   }
 
   public interface IHighlightingAttributeRegistry
@@ -43,11 +45,25 @@ namespace JetBrains.TextControl.DocumentMarkup
     HighlighterAttributes GetAttributes(string attributeId);
   }
 
-  // The host's colour settings are not kept here: every id has empty attributes.
+  // Attributes per id, registered by whoever defines the id; the platform defines the current line's.
   [ShellComponent]
   public class HighlightingAttributeRegistry : IHighlightingAttributeRegistry
   {
-    public HighlighterAttributes GetAttributes(string attributeId) { return new HighlighterAttributes(); }
+    private readonly Dictionary<string, HighlighterAttributes> myAttributes = new Dictionary<string, HighlighterAttributes>();
+
+    public HighlightingAttributeRegistry()
+    {
+      Register("ReSharper Current Line Highlight",
+        new HighlighterAttributes { BackgroundColor = Color.FromArgb(255, 255, 250, 205), DarkBackgroundColor = Color.FromArgb(255, 48, 48, 56) });
+    }
+
+    public void Register(string attributeId, HighlighterAttributes attributes) { myAttributes[attributeId] = attributes; }
+
+    public HighlighterAttributes GetAttributes(string attributeId)
+    {
+      HighlighterAttributes attributes;
+      return attributeId != null && myAttributes.TryGetValue(attributeId, out attributes) ? attributes : new HighlighterAttributes();
+    }
   }
 
   public interface IHighlighterCustomization { }

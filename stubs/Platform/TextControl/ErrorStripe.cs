@@ -12,6 +12,7 @@ using JetBrains.TextControl.DocumentMarkup;
 using JetBrains.UI.Icons;
 using JetBrains.Util;
 using JetBrains.Util.Colors;
+using JetBrains.Util.dataStructures.TypedIntrinsics;
 
 namespace JetBrains.TextControl.ErrorStripe
 {
@@ -80,21 +81,26 @@ namespace JetBrains.TextControl.ErrorStripe
 
   public static class ErrorStripeControlEx
   {
-    // The control shows the document's markers; a click on a marker moves the caret to it.
+    // The control shows the document's markers with their tooltips; a click on a marker moves the caret to it, and a
+    // click elsewhere on the bar to the line at that place.
     public static void BindToDocument(this IErrorStripeControl control, Lifetime lifetime, ErrorStripeDocumentBase document)
     {
       control.ShouldBeVisible.Value = true;
       document.DocumentMarkers.Change.Advise(lifetime, args => control.MarkersToShow.Value = args.New);
       control.MarkerClicked.Advise(lifetime, document.NavigateTo);
+      control.MarkerBarClicked.Advise(lifetime, document.NavigateTo);
+      control.MarkerTooltipInquiry.Advise(lifetime, args => args.Out = document.GetTooltip(args.In));
     }
   }
 
-  // Markers are the highlighters with an ERROR_STRIPE_MARK effect, placed by line.
-  public class ErrorStripeDocumentBase : IDocumentMarkupEvents
+  // Markers are the highlighters with an error-stripe colour, placed by line and placed again after each edit of
+  // the document.
+  public class ErrorStripeDocumentBase : IDocumentMarkupEvents, IChangeProvider
   {
     private readonly ITextControl myTextControl;
     private readonly IShellLocks myShellLocks;
     private readonly IDocumentMarkup myMarkup;
+    private readonly DocumentChangeManager myDocumentChanges;
 
     public ErrorStripeDocumentBase(Lifetime lifetime, ITextControl textControl, IShellLocks shellLocks, IDocumentMarkupManager documentMarkupManager,
       ChangeManager changeManager, ITextControlSchemeManager textControlSchemeManager, IHighlighterCustomization highlighterCustomization)
@@ -105,6 +111,12 @@ namespace JetBrains.TextControl.ErrorStripe
       DocumentMarkers = new Property<IList<ErrorStripeMarker>>(lifetime, "ErrorStripe.DocumentMarkers");
       myMarkup = documentMarkupManager.GetMarkupModel(textControl.Document);
       documentMarkupManager.AdviseMarkupEvents(lifetime, textControl.Document, this);
+      myDocumentChanges = changeManager.Providers.OfType<DocumentChangeManager>().FirstOrDefault();
+      if (myDocumentChanges != null)
+      {
+        changeManager.RegisterChangeProvider(lifetime, this);
+        changeManager.AddDependency(lifetime, this, myDocumentChanges);
+      }
       InvalidateDocument();
     }
 
@@ -116,10 +128,10 @@ namespace JetBrains.TextControl.ErrorStripe
       var document = myTextControl.Document;
       var lines = Math.Max(1, (int) document.GetLineCount() - 1);
       DocumentMarkers.Value = myMarkup.GetHighlightersEnumerable()
-        .Where(h => h.Attributes.Effect.Type == EffectType.ERROR_STRIPE_MARK)
+        .Where(h => h.Attributes.ErrorStripeColor.A != 0)
         .Select(h =>
         {
-          var color = new EitherColor(h.Attributes.Effect.Color);
+          var color = new EitherColor(h.Attributes.ErrorStripeColor);
           return new ErrorStripeMarker((double) (int) document.GetCoordsByOffset(h.Range.StartOffset).Line / lines, color, color, h.Range);
         })
         .OrderBy(m => m.Position).ToList();
@@ -128,11 +140,39 @@ namespace JetBrains.TextControl.ErrorStripe
     // Whether the caret may be moved now.
     protected virtual bool EnsureCaretMovement() { return !myTextControl.Lifetime.IsTerminated; }
 
-    internal void NavigateTo(ErrorStripeMarker marker)
+    internal void NavigateTo(ErrorStripeMarker marker) { MoveCaret(marker.Range.StartOffset); }
+
+    // The position runs from 0 (first line) to 1 (last line), as the markers' do.
+    internal void NavigateTo(double? position)
+    {
+      if (position == null) return;
+      var document = myTextControl.Document;
+      var lines = (int) document.GetLineCount();
+      var line = Math.Min(lines - 1, (int) Math.Round(position.Value * Math.Max(1, lines - 1)));
+      MoveCaret(document.GetOffsetByCoords(new DocumentCoords(new Int32<DocLine>(line), new Int32<DocColumn>(0))));
+    }
+
+    private void MoveCaret(int offset)
     {
       if (EnsureCaretMovement())
         myShellLocks.ReentrancyGuard.Execute("ErrorStripe.NavigateTo", () =>
-          myTextControl.Caret.MoveTo(myTextControl.Coords.FromDocOffsetAndVirtual(new DocOffsetAndVirtual(marker.Range.StartOffset)), CaretVisualPlacement.Generic));
+          myTextControl.Caret.MoveTo(myTextControl.Coords.FromDocOffsetAndVirtual(new DocOffsetAndVirtual(offset)), CaretVisualPlacement.Generic));
+    }
+
+    // The tooltips of the highlighters over the marker's range, one a line; none gives no tooltip.
+    internal ErrorStripeTooltip GetTooltip(ErrorStripeMarker marker)
+    {
+      var toolTips = myMarkup.GetHighlightersEnumerable()
+        .Where(h => h.HasToolTip && h.Range.StartOffset <= marker.Range.EndOffset && h.Range.EndOffset >= marker.Range.StartOffset)
+        .Select(h => h.ToolTip).ToArray();
+      return toolTips.Length == 0 ? new ErrorStripeTooltip() : new ErrorStripeTooltip(string.Join(Environment.NewLine, toolTips), null);
+    }
+
+    object IChangeProvider.Execute(IChangeMap changeMap)
+    {
+      var change = changeMap.GetChange<DocumentChange>(myDocumentChanges);
+      if (change != null && change.Document == myTextControl.Document) InvalidateDocument();
+      return null;
     }
 
     void IDocumentMarkupEvents.OnDocumentMarkupChanged(IDocumentMarkup markup, ICollection<IHighlighter> added, ICollection<IHighlighter> removed, ICollection<IHighlighter> modified) { InvalidateDocument(); }
