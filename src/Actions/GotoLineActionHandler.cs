@@ -53,7 +53,7 @@ namespace JetBrains.Standalone.TextControl.TextControl.Actions
       };
 
       Int32<DocLine> line2;
-      using (PromptWinForm promptWinForm = new PromptWinForm((IWin32Window) null, "Go to Line", string.Format("Line number (1 - {0:N0})", lineCount), textControl.Caret.Position.Value.ToDocLineColumn().Line.ToString(), validate, context.GetComponent<IWindowsHookManager>(), context.GetComponent<FormValidators>(), context.GetComponent<IUIApplication>()))
+      using (PromptWinForm promptWinForm = new PromptWinForm((IWin32Window) null, "Go to Line", string.Format("Line number (1 - {0:N0})", lineCount), textControl.Caret.Position.Value.ToDocLineColumn().Line.Plus1().ToString(), validate, context.GetComponent<IWindowsHookManager>(), context.GetComponent<FormValidators>(), context.GetComponent<IUIApplication>()))
       {
         // A cancelled dialog leaves the caret where it was.
         if (!promptWinForm.ShowDialog())

@@ -148,9 +148,8 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Highlighting.Implementat
 namespace ActiproSoftware.Text.Implementation
 {
   // Reads a language definition: <LanguageDefinition Key=".." Name=".."> with <ClassificationType Key=".."
-  // Description=".." Foreground=".." [Bold="true"]/> elements and a <Keywords> list. Each classification type is
-  // registered with its default style in the ambient registry, keeping a style already registered for its key.
-  // Nothing reads a language's keywords, so they are not parsed.
+  // Description=".." Foreground=".." [Bold="true"]/> elements. Each classification type is registered with its
+  // default style in the ambient registry, keeping a style already registered for its key.
   public class SyntaxLanguageDefinitionSerializer
   {
     public void InitializeFromStream(ISyntaxLanguage language, Stream stream)

@@ -321,35 +321,18 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
 
   public class TextViewEventArgs : EventArgs
   {
-    private readonly ITextView myView;
-
-    public TextViewEventArgs(ITextView view) { myView = view; }
-
-    public ITextView View { get { return myView; } }
+    public ITextView View { get; private set; }
   }
 
   public class TextViewTextAreaLayoutEventArgs : EventArgs
   {
-    private readonly ITextView myView;
-
-    public TextViewTextAreaLayoutEventArgs(ITextView view) { myView = view; }
-
-    public ITextView View { get { return myView; } }
+    public ITextView View { get; private set; }
   }
 
   public class EditorViewSelectionEventArgs : EventArgs
   {
-    private readonly IEditorView myView;
-    private readonly TextPosition myCaretPosition;
-
-    public EditorViewSelectionEventArgs(IEditorView view, TextPosition caretPosition)
-    {
-      myView = view;
-      myCaretPosition = caretPosition;
-    }
-
-    public IEditorView View { get { return myView; } }
-    public TextPosition CaretPosition { get { return myCaretPosition; } }
+    public IEditorView View { get; private set; }
+    public TextPosition CaretPosition { get; private set; }
   }
 
   // The stand-in view raises no mouse input, so the sink declares nothing.

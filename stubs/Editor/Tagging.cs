@@ -105,12 +105,10 @@ namespace ActiproSoftware.Text.Tagging.Implementation
   }
 
   // Only named as the tagger type of a provider; nothing here builds one.
-  public abstract class CollectionTagger<T> : TaggerBase<T> where T : ITag
+  public abstract class CollectionTagger<T> : ITagger<T> where T : ITag
   {
-    protected CollectionTagger(string key, IEnumerable<Ordering> orderings, ICodeDocument document, bool isForLanguage)
-      : base(key, orderings, document, isForLanguage)
-    {
-    }
+    public abstract event EventHandler<TagsChangedEventArgs> TagsChanged;
+    public abstract IEnumerable<TagSnapshotRange<T>> GetTags(TextSnapshotRange snapshotRange);
   }
 
   // TTagger names the tagger type the provider makes: a document asks it only for tag types that TTagger gives.

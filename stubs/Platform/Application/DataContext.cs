@@ -9,7 +9,6 @@ namespace JetBrains.Application.DataContext
   {
     protected DataConstant(string name) { Name = name; }
     public string Name { get; private set; }
-    public override string ToString() { return Name; }
   }
 
   public class DataConstant<T> : DataConstant where T : class

@@ -8,10 +8,9 @@ namespace JetBrains.DataFlow
   public class Lifetime
   {
     private readonly List<Action> myActions = new List<Action>();
-    private readonly string myName;
     private bool myIsTerminated;
 
-    internal Lifetime(string name) { myName = name; }
+    internal Lifetime(string name) { }
 
     public bool IsTerminated { get { return myIsTerminated; } }
 
@@ -51,8 +50,6 @@ namespace JetBrains.DataFlow
       }
       for (int i = actions.Length - 1; i >= 0; i--) Logger.Catch(actions[i]);
     }
-
-    public override string ToString() { return "Lifetime " + myName + (myIsTerminated ? " (terminated)" : ""); }
   }
 
   public class LifetimeDefinition

@@ -36,9 +36,7 @@ namespace JetBrains.DataFlow
   {
     public class ReadonlyToken
     {
-      private readonly string myName;
-      public ReadonlyToken(string name) { myName = name; }
-      public override string ToString() { return myName; }
+      public ReadonlyToken(string name) { }
     }
   }
 
@@ -82,8 +80,6 @@ namespace JetBrains.DataFlow
 
     internal void MakeReadonly(StandardPreconditions.ReadonlyToken token) { myReadonlyToken = token; }
     internal void MakeGuarded(IThreading threading) { myGuard = threading; }
-
-    public override string ToString() { return myName + " = " + myValue; }
 
     private class ChangeSignal : Signal<PropertyChangedEventArgs<T>>
     {

@@ -20,11 +20,9 @@ namespace JetBrains.DataFlow
   public class Signal<T> : ISignal<T>
   {
     private readonly List<Action<T>> myHandlers = new List<Action<T>>();
-    private readonly string myName;
 
     public Signal(Lifetime lifetime, string name)
     {
-      myName = name;
       if (lifetime != null) lifetime.AddAction(() => { lock (myHandlers) myHandlers.Clear(); });
     }
 
@@ -43,8 +41,6 @@ namespace JetBrains.DataFlow
       lock (myHandlers) handlers = myHandlers.ToArray();
       foreach (var handler in handlers) Logger.Catch(() => handler(value));
     }
-
-    public override string ToString() { return "Signal " + myName; }
   }
 
   public class SimpleSignal : ISimpleSignal

@@ -20,10 +20,7 @@ namespace JetBrains.DocumentModel
     public DocumentCoords(Int32<DocLine> line, Int32<DocColumn> column) { Line = line; Column = column; }
     public readonly Int32<DocLine> Line;
     public readonly Int32<DocColumn> Column;
-    public bool Equals(DocumentCoords other) { return Line == other.Line && Column == other.Column; }
-    public override bool Equals(object obj) { return obj is DocumentCoords && Equals((DocumentCoords) obj); }
-    public override int GetHashCode() { return (int) Line * 397 ^ (int) Column; }
-    public override string ToString() { return string.Format("({0}:{1})", Line, Column); }
+    public bool Equals(DocumentCoords other) { return (int) Line == (int) other.Line && (int) Column == (int) other.Column; }
   }
 
   public class DocumentChange
@@ -44,7 +41,6 @@ namespace JetBrains.DocumentModel
     public int NewLength { get { return NewText.Length; } }
     // The replaced range in the text before the change.
     public TextRange OldExtent { get { return new TextRange(StartOffset, StartOffset + OldLength); } }
-    public override string ToString() { return string.Format("{0}: '{1}' -> '{2}'", OldExtent, OldText, NewText); }
   }
 
   public interface IDocument
@@ -158,7 +154,5 @@ namespace JetBrains.DocumentModel.Impl
         if (text[i] == '\r' || text[i] == '\n') myLineStarts.Add(i + 1);
       }
     }
-
-    public override string ToString() { return "Document " + myMoniker; }
   }
 }

@@ -9,7 +9,7 @@ using Rectangle = System.Drawing.Rectangle;
 namespace JetBrains.TextControl.Coords
 {
   // A document offset plus a number of virtual columns past the end of its line.
-  public struct DocOffsetAndVirtual : IEquatable<DocOffsetAndVirtual>
+  public struct DocOffsetAndVirtual
   {
     public DocOffsetAndVirtual(int offset, int virtualOffset = 0) { Offset = offset; Virtual = virtualOffset; }
     public readonly int Offset;
@@ -18,25 +18,17 @@ namespace JetBrains.TextControl.Coords
     private static int Compare(DocOffsetAndVirtual a, DocOffsetAndVirtual b) { return a.Offset != b.Offset ? a.Offset.CompareTo(b.Offset) : a.Virtual.CompareTo(b.Virtual); }
     public static DocOffsetAndVirtual Min(DocOffsetAndVirtual a, DocOffsetAndVirtual b) { return Compare(a, b) <= 0 ? a : b; }
     public static DocOffsetAndVirtual Max(DocOffsetAndVirtual a, DocOffsetAndVirtual b) { return Compare(a, b) >= 0 ? a : b; }
-    public bool Equals(DocOffsetAndVirtual other) { return Offset == other.Offset && Virtual == other.Virtual; }
-    public override bool Equals(object obj) { return obj is DocOffsetAndVirtual && Equals((DocOffsetAndVirtual) obj); }
-    public override int GetHashCode() { return Offset * 397 ^ Virtual; }
-    public override string ToString() { return Virtual == 0 ? Offset.ToString() : Offset + "+" + Virtual; }
   }
 
   public sealed class TextControlLine { private TextControlLine() { } }
   public sealed class TextControlColumn { private TextControlColumn() { } }
 
   // A visual line and column in the text control.
-  public struct TextControlLineColumn : IEquatable<TextControlLineColumn>
+  public struct TextControlLineColumn
   {
     public TextControlLineColumn(Int32<TextControlLine> line, Int32<TextControlColumn> column) { Line = line; Column = column; }
     public readonly Int32<TextControlLine> Line;
     public readonly Int32<TextControlColumn> Column;
-    public bool Equals(TextControlLineColumn other) { return Line == other.Line && Column == other.Column; }
-    public override bool Equals(object obj) { return obj is TextControlLineColumn && Equals((TextControlLineColumn) obj); }
-    public override int GetHashCode() { return (int) Line * 397 ^ (int) Column; }
-    public override string ToString() { return string.Format("[{0}:{1}]", Line, Column); }
   }
 
   public interface ITextControlPos
@@ -61,9 +53,6 @@ namespace JetBrains.TextControl.Coords
     }
 
     public bool Equals(TextControlPosRange other) { return Equals(Start, other.Start) && Equals(End, other.End); }
-    public override bool Equals(object obj) { return obj is TextControlPosRange && Equals((TextControlPosRange) obj); }
-    public override int GetHashCode() { return (Start == null ? 0 : Start.GetHashCode()) * 397 ^ (End == null ? 0 : End.GetHashCode()); }
-    public override string ToString() { return Start + " - " + End; }
   }
 
   public interface ITextControlCoords
@@ -105,7 +94,6 @@ namespace JetBrains.TextControl.Coords
       }
 
       public override int GetHashCode() { return myCoords.GetHashCode(); }
-      public override string ToString() { return myCoords.ToString(); }
     }
   }
 
@@ -181,7 +169,5 @@ namespace JetBrains.TextControl.Graphics
     {
       return new System.Drawing.RectangleF(Location.X.Value, Location.Y.Value, Size.Width.Value, Size.Height.Value);
     }
-
-    public override string ToString() { return ToRectangleF().ToString(); }
   }
 }

@@ -207,7 +207,6 @@ namespace JetBrains.TextControl.DocumentMarkup
       public string ToolTip { get; private set; }
       public bool HasToolTip { get { return !string.IsNullOrEmpty(ToolTip); } }
       public GutterMark GutterMark { get; private set; }
-      public override string ToString() { return string.Format("Highlighter {0} {1}", AttributeId, Range); }
     }
   }
 }

@@ -99,8 +99,6 @@ namespace JetBrains.TextControl.Actions
     {
       context.GetComponent<TextControlActionExecuterImpl>().Execute(this, context, nextExecute);
     }
-
-    public override string ToString() { return GetType().Name; }
   }
 
   public class TextControl_Backspace : TextControlActionBase { }

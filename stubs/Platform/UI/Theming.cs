@@ -84,7 +84,6 @@ namespace JetBrains.UI.Icons
   {
     public IconId(string name) { Name = name; }
     public string Name { get; private set; }
-    public override string ToString() { return Name; }
   }
 
   // An image element for a themed icon; no icon images exist here, so it stays empty.

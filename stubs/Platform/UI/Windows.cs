@@ -1,4 +1,5 @@
-// Stand-in for the host platform's window services: frames, tooltips, anchors, popups, menus, tool windows and hooks (stored values only).
+// Stand-in for the host platform's window services: frames, tooltips, anchors, popups, menus, tool windows and hooks. Plain,
+// keeping the values they are given, except the bulb menu, which shows a real context menu.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -85,7 +86,6 @@ namespace JetBrains.UI.RichText
   {
     public RichText(string text) { Text = text; }
     public string Text { get; private set; }
-    public override string ToString() { return Text; }
   }
 }
 
@@ -129,12 +129,6 @@ namespace JetBrains.UI.Avalon.Tooltips
   // Asks an element under the mouse for its tooltip.
   public class GetJetTooltipEventArgs : RoutedEventArgs
   {
-    public GetJetTooltipEventArgs(Lifetime lifetime, Point screenPoint) : base(AvalonTooltipManagerComponent.GetJetTooltipEvent)
-    {
-      Lifetime = lifetime;
-      ScreenPoint = screenPoint;
-    }
-
     public Lifetime Lifetime { get; private set; }
     public Point ScreenPoint { get; private set; }
     public UIElement TooltipOwner { get; private set; }
@@ -147,8 +141,6 @@ namespace JetBrains.UI.Avalon.Tooltips
       TooltipOwner = owner;
       Tooltip = tooltip;
     }
-
-    protected override void InvokeEventHandler(Delegate handler, object target) { ((GetJetTooltipEventHandler) handler)(target, this); }
   }
 
   public static class AvalonTooltipManagerComponent
@@ -207,44 +199,19 @@ namespace JetBrains.UI.ToolWindowManagement
   // Describes a tool window through its attribute.
   public abstract class ToolWindowDescriptor
   {
-    protected ToolWindowDescriptor(IApplicationHost host)
-    {
-      var attribute = (ToolWindowDescriptorAttribute) Attribute.GetCustomAttribute(GetType(), typeof(ToolWindowDescriptorAttribute));
-      Text = attribute == null ? GetType().Name : attribute.Text;
-    }
-
-    public string Text { get; private set; }
+    protected ToolWindowDescriptor(IApplicationHost host) { }
   }
 
   // The windows of one descriptor.
   public class ToolWindowClass
   {
-    private readonly ToolWindowManager myManager;
-
-    internal ToolWindowClass(ToolWindowManager manager) { myManager = manager; }
-
-    // The instance stays registered for the lifetime.
-    public ToolWindowInstance RegisterInstance(Lifetime lifetime, object content)
-    {
-      var instance = new ToolWindowInstance(lifetime, content);
-      myManager.Instances.Add(instance);
-      lifetime.AddAction(() => myManager.Instances.Remove(instance));
-      return instance;
-    }
+    public ToolWindowInstance RegisterInstance(Lifetime lifetime, object content) { return new ToolWindowInstance(); }
   }
 
-  // A tool window with its content; the host shows it while IsVisible is true.
+  // A tool window; tool windows are not displayed here.
   public class ToolWindowInstance
   {
-    internal ToolWindowInstance(Lifetime lifetime, object content)
-    {
-      Content = content;
-      IsVisible = new Property<bool>(lifetime, "ToolWindow.IsVisible", false);
-    }
-
-    public object Content { get; private set; }
-    public IProperty<bool> IsVisible { get; private set; }
-    public void Show() { IsVisible.Value = true; }
+    public void Show() { }
   }
 
   [ShellComponent]
@@ -252,17 +219,12 @@ namespace JetBrains.UI.ToolWindowManagement
   {
     private readonly Dictionary<ToolWindowDescriptor, ToolWindowClass> myClasses = new Dictionary<ToolWindowDescriptor, ToolWindowClass>();
 
-    public ToolWindowManager(Lifetime lifetime) { Instances = new CollectionEvents<ToolWindowInstance>(lifetime, "ToolWindowInstances"); }
-
-    // Every registered tool window instance.
-    public CollectionEvents<ToolWindowInstance> Instances { get; private set; }
-
     public ToolWindowClass this[ToolWindowDescriptor descriptor]
     {
       get
       {
         ToolWindowClass result;
-        if (!myClasses.TryGetValue(descriptor, out result)) myClasses.Add(descriptor, result = new ToolWindowClass(this));
+        if (!myClasses.TryGetValue(descriptor, out result)) myClasses.Add(descriptor, result = new ToolWindowClass());
         return result;
       }
     }

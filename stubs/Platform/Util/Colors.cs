@@ -10,8 +10,6 @@ namespace JetBrains.Util.Colors
     public readonly System.Drawing.Color GDIColor;
     public System.Windows.Media.Color WpfColor { get { return System.Windows.Media.Color.FromArgb(GDIColor.A, GDIColor.R, GDIColor.G, GDIColor.B); } }
     public bool Equals(EitherColor other) { return GDIColor.ToArgb() == other.GDIColor.ToArgb(); }
-    public override bool Equals(object obj) { return obj is EitherColor && Equals((EitherColor) obj); }
-    public override int GetHashCode() { return GDIColor.ToArgb(); }
   }
 
   public static class ColorManagement

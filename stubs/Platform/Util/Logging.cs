@@ -3,7 +3,7 @@ using System;
 
 namespace JetBrains.Util.Logging
 {
-  public enum LoggingLevel { OFF, FATAL, ERROR, WARN, INFO, VERBOSE }
+  public enum LoggingLevel { ERROR, WARN }
 
   public static class Logger
   {

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace JetBrains.Util.dataStructures.TypedIntrinsics
 {
-  public struct Int32<T> : IEquatable<Int32<T>>, IComparable<Int32<T>>, IFormattable
+  public struct Int32<T> : IFormattable
   {
     private readonly int myValue;
 
@@ -14,6 +14,7 @@ namespace JetBrains.Util.dataStructures.TypedIntrinsics
     public static readonly Int32<T> I = new Int32<T>(1);
 
     public Int32<T> Minus1() { return new Int32<T>(myValue - 1); }
+    public Int32<T> Plus1() { return new Int32<T>(myValue + 1); }
 
     public static Int32<T> Parse(string s) { return new Int32<T>(int.Parse(s, CultureInfo.CurrentCulture)); }
 
@@ -31,14 +32,8 @@ namespace JetBrains.Util.dataStructures.TypedIntrinsics
     public static bool operator <(Int32<T> a, Int32<T> b) { return a.myValue < b.myValue; }
     public static bool operator >(Int32<T> a, Int32<T> b) { return a.myValue > b.myValue; }
     public static bool operator <=(Int32<T> a, Int32<T> b) { return a.myValue <= b.myValue; }
+    // The language asks for it beside <=.
     public static bool operator >=(Int32<T> a, Int32<T> b) { return a.myValue >= b.myValue; }
-    public static bool operator ==(Int32<T> a, Int32<T> b) { return a.myValue == b.myValue; }
-    public static bool operator !=(Int32<T> a, Int32<T> b) { return a.myValue != b.myValue; }
-
-    public bool Equals(Int32<T> other) { return myValue == other.myValue; }
-    public override bool Equals(object obj) { return obj is Int32<T> && Equals((Int32<T>) obj); }
-    public override int GetHashCode() { return myValue; }
-    public int CompareTo(Int32<T> other) { return myValue.CompareTo(other.myValue); }
 
     public override string ToString() { return myValue.ToString(CultureInfo.CurrentCulture); }
 

@@ -89,7 +89,7 @@ namespace JetBrains.Util
 
   public class UserDataHolder { }
 
-  public enum OnError { Throw, LogException, Ignore }
+  public enum OnError { Throw, LogException }
 
   public static class CollectionUtil
   {
