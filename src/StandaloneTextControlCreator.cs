@@ -201,9 +201,9 @@ namespace JetBrains.Standalone.TextControl.TextControl
       // creation parameters, the editor, the view, the document model, then the preferences.
       var result = FactoryComponentContainer.CreateInstance<SyntaxEditorTextControl>(lifetime, myComponentContainer, textControlParams.ToArray());
 
-      // The entry's lifetime matches the editor lifetime, so all of an editor's controls leave the
-      // map when it terminates.
-      myMapTextControlToSyntaxEditor.Add(lifetime, new KeyValuePair<SyntaxEditorTextControl, SyntaxEditor>(result, syntaxEditor));
+      // The entry lives as long as the control, so a control leaves the map when it is disposed or
+      // when the editor lifetime terminates.
+      myMapTextControlToSyntaxEditor.Add(result.Lifetime, new KeyValuePair<SyntaxEditorTextControl, SyntaxEditor>(result, syntaxEditor));
 
       return result;
     }

@@ -297,6 +297,8 @@ namespace JetBrains.Standalone.TextControl.TextControl
     public void OnDocumentChange(DocumentChange change, RowModelChangeInfo args)
     {
       myHighlighterContainer.OnDocumentChange(change);
+      // Commits the batches that document-change removals opened.
+      CommitChanges();
     }
 
     #endregion Implementation of IDocumentModelChangeListener

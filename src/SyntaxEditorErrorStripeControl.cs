@@ -45,6 +45,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
     private readonly MainWindowPopupWindowContext myMainWindowPopupWindowContext;
     private readonly ITheming myTheming;
     private EitherColor myBackgroundColor;
+    private LifetimeDefinition myLiveColorLifetime;
     private readonly IProperty<bool> myShouldBeVisible;
     private readonly IProperty<int> myMarkerBarHeight;
     private readonly IProperty<IList<ErrorStripeMarker>> myMarkersToShow;
@@ -161,8 +162,11 @@ namespace JetBrains.Standalone.TextControl.TextControl
     private void SetThemedBackgroundColor()
     {
       // Reads the live color's value once; the ColorThemeChanged handler calls this again to pick
-      // up new theme colors. Each call creates another live color tied to the control's lifetime.
-      myBackgroundColor = myTheming.CreateLiveColor(myLifetimeDefinition.Lifetime,
+      // up new theme colors. Each call ends the live color of the call before.
+      if (myLiveColorLifetime != null)
+        myLiveColorLifetime.Terminate();
+      myLiveColorLifetime = myLifetimeDefinition.Lifetime.Define("ThemedBackgroundColor");
+      myBackgroundColor = myTheming.CreateLiveColor(myLiveColorLifetime.Lifetime,
         ThemeColor.ScrollBarBackground).Value;
       Background = new SolidColorBrush(myBackgroundColor.WpfColor);
     }
@@ -501,9 +505,9 @@ namespace JetBrains.Standalone.TextControl.TextControl
       // returns the document Y position in the range [0,1]
       private double GetDocumentPosition(double y)
       {
-        // Converts back through the stretched height, because the arranged height can differ from
-        // the size the markers were built at. Result is clamped to [0,1].
-        double docY = y/(ActualHeight*myScaleRatio);
+        // The point is in the arranged height, which already holds the stretch of the markers
+        // built at an earlier size. Result is clamped to [0,1].
+        double docY = y/ActualHeight;
         return docY >= 0 ? (docY <= 1 ? docY : 1) : 0;
       }
 

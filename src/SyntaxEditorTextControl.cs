@@ -722,7 +722,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
 			var focusedElement = System.Windows.Input.Keyboard.FocusedElement as DependencyObject;
 			sb.AppendFormat("Focused text control: {0}", ExtractVisualTree(focusedElement)).AppendLine();
 			var description = sb.ToString();
-			Logger.LogException(invalidOperationException);
+			Logger.LogException(description, invalidOperationException);
 		}
 
 		/// <summary>

@@ -31,8 +31,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
     private readonly IShellLocks myLocks;
 
     /// <summary>
-    /// Holds the last document line and column, so a document change can re-derive the caret from
-    /// coordinates rather than from an offset.
+    /// Holds the last document line and column the caret was moved to.
     /// </summary>
     private DocumentCoords myLastPosition;
 
@@ -122,9 +121,10 @@ namespace JetBrains.Standalone.TextControl.TextControl
 
     public void OnDocumentChange(DocumentChange change, RowModelChangeInfo args)
     {
-      // Re-applies the stored line and column after an edit, so the caret keeps its coordinates,
-      // not its offset.
-      var caretMovedEventArgs = UpdateCaretPosition(myLastPosition, () => { });
+      // Takes the view's caret (the end of its selection) after an edit: the editor's buffer
+      // already holds the edit, and its caret has moved with the text.
+      var caretMovedEventArgs = UpdateCaretPosition(
+        myTextControl.EditorView.Selection.EndPosition.ToTextControlPosition(myTextControl.Coords).ToDocLineColumn(), () => { });
       myTextControl.CurrentChange.CaretChange = caretMovedEventArgs;
     }
   }

@@ -137,9 +137,9 @@ namespace JetBrains.Standalone.TextControl.TextControl
                 inLineOffset = -1;
               break;
             case TextViewLineVisibility.PartiallyVisible:
-              // A partially visible line is taken to be at the bottom, so the target becomes the
-              // last fully visible line.
-              inLineOffset = fullyVisibleCount > 0 ? fullyVisibleCount - 1 : 0;
+              // A partially visible line is taken to be at the bottom, so the view starts that many
+              // lines back from the target and brings it up from the bottom edge.
+              inLineOffset = fullyVisibleCount > 0 ? -(fullyVisibleCount - 1) : 0;
               break;
             case TextViewLineVisibility.Visible:
               if (scrollType == TextControlScrollType.MakeCaretVisible)
@@ -151,7 +151,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
                 inLineOffset = -1;
               else if (fullyVisibleCount > 0 && line.StartOffset == view.VisibleViewLines[fullyVisibleCount - 1].StartOffset
                        && scrollType != TextControlScrollType.BottomVisible)
-                inLineOffset = fullyVisibleCount - 1;
+                inLineOffset = -(fullyVisibleCount - 1);
               else
                 return;
               break;
@@ -162,7 +162,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
       }
 
       // With no fully visible lines, the offset is dropped. An offset that would push the target
-      // to the very edge is halved. For example, with 4 lines an offset of 3 becomes 1.
+      // to the very edge is halved. For example, with 4 lines an offset of -3 becomes -1.
       if (fullyVisibleCount == 0)
         inLineOffset = 0;
       else if (Math.Abs(inLineOffset) >= fullyVisibleCount - 1)

@@ -62,8 +62,8 @@ namespace JetBrains.Standalone.TextControl.TextControl.Actions
       {typeof (TextControl_Undo), EditorCommands.Undo},
       {typeof (TextControl_Up), EditorCommands.MoveUp},
       {typeof (TextControl_Up_Selection), EditorCommands.SelectUp},
-      {typeof (TextControl_WordDeleteToStart), EditorCommands.DeleteToLineStart},
-      {typeof (TextControl_WordDeleteToEnd), EditorCommands.DeleteToLineEnd},
+      {typeof (TextControl_WordDeleteToStart), EditorCommands.DeleteToPreviousWord},
+      {typeof (TextControl_WordDeleteToEnd), EditorCommands.DeleteToNextWord},
     };
 
     public StandaloneTextControlActionExecuter(TextControlActionsScheme scheme, IActionHandlers handlers, ICommandProcessor commandProcessor)

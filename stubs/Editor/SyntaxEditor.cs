@@ -85,7 +85,7 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
   {
     public static readonly RoutedCommand
       Backspace = C("Backspace"), CopyToClipboard = C("CopyToClipboard"), CutToClipboard = C("CutToClipboard"),
-      Delete = C("Delete"), DeleteToLineStart = C("DeleteToLineStart"), DeleteToLineEnd = C("DeleteToLineEnd"),
+      Delete = C("Delete"), DeleteToPreviousWord = C("DeleteToPreviousWord"), DeleteToNextWord = C("DeleteToNextWord"),
       InsertLineBreak = C("InsertLineBreak"), InsertTabStopOrIndent = C("InsertTabStopOrIndent"),
       PasteFromClipboard = C("PasteFromClipboard"), Undo = C("Undo"), Redo = C("Redo"), SelectAll = C("SelectAll"),
       MoveLeft = C("MoveLeft"), MoveRight = C("MoveRight"), MoveUp = C("MoveUp"), MoveDown = C("MoveDown"),
@@ -98,7 +98,7 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
       SelectToLineEnd = C("SelectToLineEnd"), SelectToDocumentStart = C("SelectToDocumentStart"),
       SelectToDocumentEnd = C("SelectToDocumentEnd"), SelectToNextWord = C("SelectToNextWord"),
       SelectToPreviousWord = C("SelectToPreviousWord"), StartAutomaticOutlining = C("StartAutomaticOutlining"),
-      StopOutlining = C("StopOutlining"), ToggleOutliningExpansion = C("ToggleOutliningExpansion"),
+      StopOutlining = C("StopOutlining"), StopHidingCurrent = C("StopHidingCurrent"), ToggleOutliningExpansion = C("ToggleOutliningExpansion"),
       ToggleAllOutliningExpansion = C("ToggleAllOutliningExpansion"), CollapseToDefinitions = C("CollapseToDefinitions");
 
     private static RoutedCommand C(string name) { return new RoutedCommand(name, typeof(EditorCommands)); }

@@ -63,7 +63,7 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.Highlightings
           foreach (var method in t.GetMethods())
             sb.AppendFormat("\t{0} ({1})\n", method, method.DeclaringType.AssemblyQualifiedName);
 
-          throw mme;
+          throw new MissingMethodException(sb.ToString(), mme);
         }
       }
 

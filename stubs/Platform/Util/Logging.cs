@@ -15,6 +15,7 @@ namespace JetBrains.Util.Logging
     public static void LogError(string format, params object[] args) { LogMessage(LoggingLevel.ERROR, format, args); }
 
     public static void LogException(Exception exception) { LogMessage(LoggingLevel.ERROR, "{0}", exception); }
+    public static void LogException(string message, Exception exception) { LogMessage(LoggingLevel.ERROR, "{0} {1}", message, exception); }
 
     // Runs the action; an exception is logged and swallowed.
     public static void Catch(Action action)
