@@ -191,13 +191,13 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.Highlightings
     private static IEnumerable<Ordering> BuildOrderingsFull<TTag>(SortedList<int, LayerDescriptor<TTag>> activeLayers, int layer)
       where TTag : class, ITag
     {
-      foreach (var l in activeLayers)
+      foreach (var activeLayer in activeLayers)
       {
-        if (l.Key < layer)
-          yield return new Ordering(l.Value.LayerName, OrderPlacement.After);
+        if (activeLayer.Key < layer)
+          yield return new Ordering(activeLayer.Value.LayerName, OrderPlacement.After);
 
-        if (l.Key > layer)
-          yield return new Ordering(l.Value.LayerName, OrderPlacement.Before);
+        if (activeLayer.Key > layer)
+          yield return new Ordering(activeLayer.Value.LayerName, OrderPlacement.Before);
       }
     }
 
@@ -209,20 +209,20 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.Highlightings
     private static IEnumerable<Ordering> BuildOrderingsShort<TTag>(SortedList<int, LayerDescriptor<TTag>> activeLayers, int layer)
       where TTag : class, ITag
     {
-      LayerDescriptor<TTag> l1 = null;
-      LayerDescriptor<TTag> l2 = null;
-      foreach (var l in activeLayers)
+      LayerDescriptor<TTag> nearestBelow = null;
+      LayerDescriptor<TTag> nearestAbove = null;
+      foreach (var activeLayer in activeLayers)
       {
-        if (l1 == null || l.Key > l1.Layer)
+        if (nearestBelow == null || activeLayer.Key > nearestBelow.Layer)
         {
-          if (l.Key < layer)
-            l1 = l.Value;
+          if (activeLayer.Key < layer)
+            nearestBelow = activeLayer.Value;
         }
 
-        if (l2 == null || l.Key < l2.Layer)
+        if (nearestAbove == null || activeLayer.Key < nearestAbove.Layer)
         {
-          if (l.Key > layer)
-            l2 = l.Value;
+          if (activeLayer.Key > layer)
+            nearestAbove = activeLayer.Value;
         }
       }
 
@@ -232,11 +232,11 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.Highlightings
       else
         yield return new Ordering("Token", OrderPlacement.After);
 
-      if (l1 != null)
-        yield return new Ordering(l1.LayerName, OrderPlacement.After);
+      if (nearestBelow != null)
+        yield return new Ordering(nearestBelow.LayerName, OrderPlacement.After);
 
-      if (l2 != null)
-        yield return new Ordering(l2.LayerName, OrderPlacement.Before);
+      if (nearestAbove != null)
+        yield return new Ordering(nearestAbove.LayerName, OrderPlacement.Before);
     }
 
   }
