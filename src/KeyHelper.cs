@@ -10,14 +10,14 @@ namespace JetBrains.Standalone.TextControl.TextControl
     /// The virtual-key code forms the low bits and each set modifier is ORed in. For example, Key.A
     /// with Control|Shift gives Keys.A | Keys.Shift | Keys.Control.
     /// </summary>
-    public static Keys ToWinFormKeys(this Key winFormKey, ModifierKeys keyStates)
+    public static Keys ToWinFormKeys(this Key key, ModifierKeys keyStates)
     {
-      Keys freakyKeyState = (Keys) KeyInterop.VirtualKeyFromKey(winFormKey);
-      if ((keyStates & ModifierKeys.Alt) != 0) freakyKeyState |= Keys.Alt;
-      if ((keyStates & ModifierKeys.Shift) != 0) freakyKeyState |= Keys.Shift;
-      if ((keyStates & ModifierKeys.Control) != 0) freakyKeyState |= Keys.Control;
+      Keys keys = (Keys) KeyInterop.VirtualKeyFromKey(key);
+      if ((keyStates & ModifierKeys.Alt) != 0) keys |= Keys.Alt;
+      if ((keyStates & ModifierKeys.Shift) != 0) keys |= Keys.Shift;
+      if ((keyStates & ModifierKeys.Control) != 0) keys |= Keys.Control;
 
-      return freakyKeyState;
+      return keys;
     }
   }
 }

@@ -187,7 +187,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
     /// unknown highlighter is not an error. Otherwise the container entry is removed first, and the
     /// tag and gutter cleanup is shared with document-change removals.
     /// </summary>
-    private void RemovedHighlighter([NotNull] IHighlighter highlighter)
+    private void RemoveHighlighter([NotNull] IHighlighter highlighter)
     {
       if (!myHighlighterContainer.Contains(highlighter))
       {
@@ -320,7 +320,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
 
       foreach (var highlighter in removed)
       {
-        RemovedHighlighter(highlighter);
+        RemoveHighlighter(highlighter);
       }
 
       foreach (var highlighter in modified)
@@ -328,7 +328,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
         // A modified highlighter is removed and added again because AddHighlighter throws for a
         // highlighter that is already known. The old tag range is notified, then the new range is
         // built against the current snapshot.
-        RemovedHighlighter(highlighter);
+        RemoveHighlighter(highlighter);
         AddHighlighter(highlighter);
       }
 
@@ -344,7 +344,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
       var wholeDocument = myHighlighterContainer.GetAllOverRange(newMarkup.Document.DocumentRange);
       foreach (var highlighter in wholeDocument)
       {
-        RemovedHighlighter(highlighter);
+        RemoveHighlighter(highlighter);
       }
 
       CommitChanges();

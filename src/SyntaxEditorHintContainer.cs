@@ -42,7 +42,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
       {
         using (myLocks.UsingReadLock())
         {
-          return GetHintUngarded(actiproTextPosition, actiproSnapshot);
+          return GetHintUnguarded(actiproTextPosition, actiproSnapshot);
         }
       }
 
@@ -53,7 +53,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
       {
         using (myLocks.UsingReadLock())
         {
-          hint = GetHintUngarded(actiproTextPosition, actiproSnapshot);
+          hint = GetHintUnguarded(actiproTextPosition, actiproSnapshot);
         }
       });
 
@@ -64,7 +64,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
     /// Collects tooltips of all highlighters over the position, one per line, and narrows the hint
     /// range to where they all overlap. Returns null when none has a tooltip.
     /// </summary>
-    private SyntaxEditorHint GetHintUngarded(TextPosition actiProTextPosition, ITextSnapshot actiproSnapshot)
+    private SyntaxEditorHint GetHintUnguarded(TextPosition actiProTextPosition, ITextSnapshot actiproSnapshot)
     {
       var range = ActiProTextCoordinateConversionHelper.ToDocumentTextRange(actiProTextPosition, actiproSnapshot, myDocument);
 

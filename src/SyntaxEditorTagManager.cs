@@ -25,7 +25,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
     /// <summary>
     /// Keyed by attribute id; holds only shared, non-local tags.
     /// </summary>
-    [NotNull] private readonly IDictionary<string, HighlighterTags> myHighlightersList = new Dictionary<string, HighlighterTags>();
+    [NotNull] private readonly IDictionary<string, HighlighterTags> mySharedHighlighterTags = new Dictionary<string, HighlighterTags>();
 
     public SyntaxEditorTagManager([NotNull] Lifetime lifetime, [NotNull] SyntaxEditorThemeManager themeManager)
     {
@@ -39,18 +39,18 @@ namespace JetBrains.Standalone.TextControl.TextControl
       // On shutdown every shared classification type is unregistered before the cache is cleared.
       lifetime.AddAction(() =>
         {
-          foreach (var highlighter in myHighlightersList.ToArray())
-            UnregisterClassificationTypes(highlighter.Value);
-          myHighlightersList.Clear();
+          foreach (var entry in mySharedHighlighterTags.ToArray())
+            UnregisterClassificationTypes(entry.Value);
+          mySharedHighlighterTags.Clear();
         });
     }
 
     public ISyntaxEditorHighlighter CreateSyntaxEditorHighlighter(IHighlighter highlighter, TextSnapshotRange snapshotRange)
     {
-      var critHighlighterTags = GetOrCreateHighlighterTags(highlighter);
+      var highlighterTags = GetOrCreateHighlighterTags(highlighter);
 
-      return critHighlighterTags != null
-               ? new SyntaxEditorHighlighter(critHighlighterTags, snapshotRange)
+      return highlighterTags != null
+               ? new SyntaxEditorHighlighter(highlighterTags, snapshotRange)
                : null;
     }
     
@@ -60,11 +60,11 @@ namespace JetBrains.Standalone.TextControl.TextControl
     /// </summary>
     private HighlighterTags GetOrCreateHighlighterTags(IHighlighter highlighter)
     {
-      HighlighterTags critTags;
+      HighlighterTags highlighterTags;
       if (highlighter.AttributeId != null &&
-          myHighlightersList.TryGetValue(highlighter.AttributeId, out critTags))
+          mySharedHighlighterTags.TryGetValue(highlighter.AttributeId, out highlighterTags))
       {
-        return critTags;
+        return highlighterTags;
       }
 
       IClassificationType classificationType = null;
@@ -91,19 +91,19 @@ namespace JetBrains.Standalone.TextControl.TextControl
       // that owns them unregisters them on disposal.
       if (highlighter.AttributeId == null)
       {
-        critTags = new HighlighterTags(classificationType, highlighter.Layer, uiElementBuilder,
+        highlighterTags = new HighlighterTags(classificationType, highlighter.Layer, uiElementBuilder,
                                        highlighter.Attributes.Effect, isLocalTag: true);
       }
       else
       {
-        critTags = new HighlighterTags(classificationType, highlighter.Layer, uiElementBuilder,
+        highlighterTags = new HighlighterTags(classificationType, highlighter.Layer, uiElementBuilder,
                                        highlighter.Attributes.Effect, isLocalTag: false);
         // Cached so the next highlighter with the same id reuses these tags; Add would throw on a
         // duplicate id, which the lookup above prevents.
-        myHighlightersList.Add(highlighter.AttributeId, critTags);
+        mySharedHighlighterTags.Add(highlighter.AttributeId, highlighterTags);
       }
 
-      return critTags;
+      return highlighterTags;
     }
 
     private static void UnregisterClassificationTypes([NotNull] HighlighterTags tags)

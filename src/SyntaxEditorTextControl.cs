@@ -130,7 +130,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
 			// Stores this control in the view's property bag under its own type, so code holding
 			// only the editor view can find it.
 			editorView.Properties.Add(typeof(SyntaxEditorTextControl), this);
-			InitPreferemces(createParams.ReadOnly, textControlPreferences);
+			InitPreferences(createParams.ReadOnly, textControlPreferences);
 
 			// Font changes may arrive off the UI thread or outside a guarded section.
 			// ExecuteOrQueue applies them within this control's lifetime.
@@ -191,7 +191,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
 		/// A null preference falls back to false for line highlighting, word wrap, line numbers and
 		/// whitespace. It falls back to true for both scrollbars and the zoom control.
 		/// </summary>
-		private void InitPreferemces(bool readOnly, TextControlPreferences prefs)
+		private void InitPreferences(bool readOnly, TextControlPreferences prefs)
 		{
 			myOptions.ReadOnly = readOnly;
 			// Advise_HasNew also passes null values, which turn highlighting off. Highlighting

@@ -90,7 +90,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
     {
       // IsVisibleOnScreen reports true when the frame is visible on screen or the control has
       // focus.
-      PropertyBinding.Create2(myTextControl.Lifetime, myIsFocusedGuarded, myFrame.IsVisibleOnScreen, myIsVisibleOrFocusedGuarded, (@α, @β) => @α || @β, ReadonlyToken);
+      PropertyBinding.Create2(myTextControl.Lifetime, myIsFocusedGuarded, myFrame.IsVisibleOnScreen, myIsVisibleOrFocusedGuarded, (isFocused, isFrameVisible) => isFocused || isFrameVisible, ReadonlyToken);
 
       // This must run on the dispatcher thread. When async behaviour is prohibited, the focus
       // value flows synchronously. Otherwise it is handed to the reentrancy guard and the current

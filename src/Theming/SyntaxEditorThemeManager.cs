@@ -84,14 +84,14 @@ namespace JetBrains.Standalone.TextControl.TextControl.Theming
 
           // in order to forcibly synchronize everything from other services coupled to classification types
           // e.g. SyntaxBraceMatchingService doesn't reset brace matching immediately
-          foreach (var subKey in JetBrains.Standalone.TextControl.TextControl.Services.Syntax.SyntaxLanguageRegistry.GetSupportedLanguages())
+          foreach (var languageKey in JetBrains.Standalone.TextControl.TextControl.Services.Syntax.SyntaxLanguageRegistry.GetSupportedLanguages())
           {
             // Reloading each language definition re-registers its classification types so coupled
             // services pick up the new styles.
-            var definition = JetBrains.Standalone.TextControl.TextControl.Services.Syntax.SyntaxLanguageRegistry.TryGetLanguageDefinition(subKey);
+            var definition = JetBrains.Standalone.TextControl.TextControl.Services.Syntax.SyntaxLanguageRegistry.TryGetLanguageDefinition(languageKey);
             if (definition != null)
             {
-              var language = new SyntaxLanguage(subKey);
+              var language = new SyntaxLanguage(languageKey);
               new SyntaxLanguageDefinitionSerializer().InitializeFromStream(language, definition);
             }
           }

@@ -37,15 +37,15 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.Collapse
     /// Font sizes within 0.01 of each other count as equal, so tiny floating drift does not flush
     /// the cache.
     /// </summary>
-    private bool ParamNotChanged(double lastFontSize, FontFamily lastFontFamily, FontStyle lastFontStyle, FontWeight lastFontWeight, FontStretch lastFontStretch)
+    private bool ParamNotChanged(double fontSize, FontFamily fontFamily, FontStyle fontStyle, FontWeight fontWeight, FontStretch fontStretch)
     {
-      var difference = lastFontSize - myLastFontSize;
+      var difference = fontSize - myLastFontSize;
       if (difference >= 0.01 || difference <= -0.01)
         return false;
-      return lastFontFamily.Equals(myLastFontFamily) &&
-             lastFontStyle == myLastFontStyle && 
-             lastFontWeight == myLastFontWeight &&
-             lastFontStretch == myLastFontStretch;
+      return fontFamily.Equals(myLastFontFamily) &&
+             fontStyle == myLastFontStyle && 
+             fontWeight == myLastFontWeight &&
+             fontStretch == myLastFontStretch;
     }
 
     /// <summary>
@@ -54,22 +54,22 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.Collapse
     /// </summary>
     private void CheckForChange()
     {
-      double lastFontSize = myEditor.FontSize;
-      FontFamily lastFontFamily =  myEditor.FontFamily;
-      FontStyle lastFontStyle = myEditor.FontStyle;
-      FontWeight lastFontWeight = myEditor.FontWeight;
-      FontStretch lastFontStretch = myEditor.FontStretch;
+      double fontSize = myEditor.FontSize;
+      FontFamily fontFamily =  myEditor.FontFamily;
+      FontStyle fontStyle = myEditor.FontStyle;
+      FontWeight fontWeight = myEditor.FontWeight;
+      FontStretch fontStretch = myEditor.FontStretch;
              
       // Reads the editor directly, so a null editor throws here before the null branch in
-      // GetTextSizesWitoutCache is reached.
-      if (ParamNotChanged(lastFontSize, lastFontFamily, lastFontStyle, lastFontWeight, lastFontStretch))
+      // GetTextSizesWithoutCache is reached.
+      if (ParamNotChanged(fontSize, fontFamily, fontStyle, fontWeight, fontStretch))
         return;
       
-      myLastFontSize = lastFontSize;
-      myLastFontFamily = lastFontFamily;
-      myLastFontStyle = lastFontStyle;
-      myLastFontWeight = lastFontWeight;
-      myLastFontStretch = lastFontStretch;
+      myLastFontSize = fontSize;
+      myLastFontFamily = fontFamily;
+      myLastFontStyle = fontStyle;
+      myLastFontWeight = fontWeight;
+      myLastFontStretch = fontStretch;
 
       // clear cache
       myCacheSize.Clear();
@@ -91,12 +91,12 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.Collapse
         return;
       }
 
-      GetTextSizesWitoutCache(unicodeText, out baseline, out size);
+      GetTextSizesWithoutCache(unicodeText, out baseline, out size);
 
       myCacheSize.Add(unicodeText, new Pair<double, Size>(baseline, size));
     }
 
-    private void GetTextSizesWitoutCache(string unicodeText, out double baseline, out Size size)
+    private void GetTextSizesWithoutCache(string unicodeText, out double baseline, out Size size)
     {
       FormattedText text;
       if (myEditor == null)

@@ -47,17 +47,17 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.QuickInfo
 
     protected override bool RequestSession(IEditorView view, object context)
     {
-      var hqcontext = context as HighlighterQuickInfoContext;
-      if (hqcontext == null)
+      var quickInfoContext = context as HighlighterQuickInfoContext;
+      if (quickInfoContext == null)
         return false;
 
-      var hintContainer = hqcontext.HintContainer;
+      var hintContainer = quickInfoContext.HintContainer;
       if (hintContainer == null)
         return false;
 
       // The hint is looked up against the view's current snapshot, so the position is resolved
       // against the text as it is now.
-      var hint = hintContainer.GetHint(hqcontext.Offset, view.CurrentSnapshot);
+      var hint = hintContainer.GetHint(quickInfoContext.Position, view.CurrentSnapshot);
       if (hint == null)
         return false;
       try
@@ -88,15 +88,15 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.QuickInfo
     /// </summary>
     private class HighlighterQuickInfoContext
     {
-      public HighlighterQuickInfoContext(TextPosition offset, ISyntaxEditorHintContainer container)
+      public HighlighterQuickInfoContext(TextPosition position, ISyntaxEditorHintContainer container)
       {
-        Offset = offset;
+        Position = position;
         HintContainer = container;
       }
 
       public ISyntaxEditorHintContainer HintContainer { get; private set; }
 
-      public TextPosition Offset { get; private set; }
+      public TextPosition Position { get; private set; }
     }
 
     #endregion
