@@ -188,7 +188,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
       IEditorView editorView, SyntaxEditorTextControlDocumentModel documentModel, ICreateTextControlParams param,
       TextControlPreferences preferences)
     {
-      var textControlParams = new List<object>
+      var textControlParams = new object[]
         {
           param,
           syntaxEditor,
@@ -199,7 +199,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
 
       // Each control is built by the component container with its parameters in this order: the
       // creation parameters, the editor, the view, the document model, then the preferences.
-      var result = FactoryComponentContainer.CreateInstance<SyntaxEditorTextControl>(lifetime, myComponentContainer, textControlParams.ToArray());
+      var result = FactoryComponentContainer.CreateInstance<SyntaxEditorTextControl>(lifetime, myComponentContainer, textControlParams);
 
       // The entry lives as long as the control, so a control leaves the map when it is disposed or
       // when the editor lifetime terminates.

@@ -81,19 +81,19 @@ namespace JetBrains.Standalone.TextControl.TextControl
 
       // Every property and signal below is bound to this lifetime and ends with it.
       myLifetimeDefinition = Lifetimes.Define(parentLifetime, "VsErrorStripeControlDevTen");
-      Lifetime myLifetime = myLifetimeDefinition.Lifetime;
+      Lifetime lifetime = myLifetimeDefinition.Lifetime;
 
-      myShouldBeVisible = new Property<bool>(myLifetime, "ShouldBeVisible");
-      myMarkerBarHeight = new Property<int>(myLifetime, "MarkerSlotCount");
-      myMarkersToShow = new Property<IList<ErrorStripeMarker>>(myLifetime, "MarkersToShow");
-      myIndicatorIconId = new Property<IconId>(myLifetime, "IndicatorIconId");
-      myViewportRange = new Property<Pair<double, double>>(myLifetime, "ViewportRange");
-      myIndicatorClicked = new SimpleSignal(myLifetime, "IndicatorClicked");
-      myMarkerClicked = new Signal<ErrorStripeMarker>(myLifetime, "MarkerClicked");
-      myMarkerBarClicked = new Signal<double?>(myLifetime, "MarkersBarClicked");
-      myMarkerTooltipInquiry = new Signal<InOutEventArgs<ErrorStripeMarker, ErrorStripeTooltip>>(myLifetime,
+      myShouldBeVisible = new Property<bool>(lifetime, "ShouldBeVisible");
+      myMarkerBarHeight = new Property<int>(lifetime, "MarkerSlotCount");
+      myMarkersToShow = new Property<IList<ErrorStripeMarker>>(lifetime, "MarkersToShow");
+      myIndicatorIconId = new Property<IconId>(lifetime, "IndicatorIconId");
+      myViewportRange = new Property<Pair<double, double>>(lifetime, "ViewportRange");
+      myIndicatorClicked = new SimpleSignal(lifetime, "IndicatorClicked");
+      myMarkerClicked = new Signal<ErrorStripeMarker>(lifetime, "MarkerClicked");
+      myMarkerBarClicked = new Signal<double?>(lifetime, "MarkersBarClicked");
+      myMarkerTooltipInquiry = new Signal<InOutEventArgs<ErrorStripeMarker, ErrorStripeTooltip>>(lifetime,
         "MarkerTooltipInquiry");
-      myIndicatorTooltipInquiry = new Signal<InOutEventArgs<object, ErrorStripeTooltip>>(myLifetime,
+      myIndicatorTooltipInquiry = new Signal<InOutEventArgs<object, ErrorStripeTooltip>>(lifetime,
         "IndicatorTooltipInquiry");
 
       // Each init step runs under its own Logger.Catch, so an exception in one is logged and the
@@ -347,7 +347,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
       private readonly Dictionary<EitherColor, GeometryGroup> myGeometryGroups =
         new Dictionary<EitherColor, GeometryGroup>();
 
-      private Size? myPreviosRenderSize;
+      private Size? myPreviousRenderSize;
       private double myScaleRatio = 1.0;
 
       public ErrorStripeMarkerBar([NotNull] SyntaxEditorErrorStripeControl errorStripe)
@@ -391,7 +391,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
           // Geometry is rebuilt at the current size, so the stretch from ArrangeOverride starts
           // again at 1 and this size becomes the new base for it.
           myScaleRatio = 1;
-          myPreviosRenderSize = RenderSize;
+          myPreviousRenderSize = RenderSize;
           // Groups are emptied but kept, so each color keeps its entry across renders and OnRender
           // draws empty groups as nothing.
           foreach (var entry in myGeometryGroups) entry.Value.Children.Clear();
@@ -403,8 +403,8 @@ namespace JetBrains.Standalone.TextControl.TextControl
               myGeometryGroups.GetOrCreateValue(marker.Color, () => new GeometryGroup());
 
             double canvasPositionY = GetCanvasY(marker.Position);
-            double positionX = 3;
-            double width = RenderSize.Width - 6;
+            double positionX = ERROR_LINE_GAP;
+            double width = RenderSize.Width - 2 * ERROR_LINE_GAP;
 
             // A two-color marker is split into two halves inside the 3-pixel side margins. At
             // width 20 the inner width 14 gives halves of 7: SecondColor takes x 3 to 10 and Color
@@ -467,13 +467,13 @@ namespace JetBrains.Standalone.TextControl.TextControl
       {
         // Reports the arranged height, truncated to whole pixels.
         myErrorStripe.MarkerBarHeight.Value = (int) arrangeSize.Height;
-        double height = (myPreviosRenderSize != null && myPreviosRenderSize.Value.Height > 0)
-          ? myPreviosRenderSize.Value.Height
+        double height = (myPreviousRenderSize != null && myPreviousRenderSize.Value.Height > 0)
+          ? myPreviousRenderSize.Value.Height
           : 1.0;
         // Ratio of the current arranged height to the height at the last RenderNow, so geometry
         // built at the old size is stretched instead of rebuilt. Rendered at 400 and arranged at
         // 600 gives 1.5; with no earlier render or a zero height the divisor is 1.
-        myScaleRatio = (double) arrangeSize.Height/height;
+        myScaleRatio = arrangeSize.Height/height;
         return base.ArrangeOverride(arrangeSize);
       }
 

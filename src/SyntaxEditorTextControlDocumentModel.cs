@@ -56,11 +56,10 @@ namespace JetBrains.Standalone.TextControl.TextControl
       myBeforeChangeSignal = new Signal<DocumentChange>(lifetime, "ActiProTextControlDocumentModelImpl.myBeforeChangeSignal");
       myOnChangeSignal = new Signal<DocumentChange>(lifetime, "ActiProTextControlDocumentModelImpl.myOnChangeSignal");
 
-      var layerManager = (mySyntaxEditorDocument.Language).GetService<SyntaxEditorLayerManager>();
+      var layerManager = mySyntaxEditorDocument.Language.GetService<SyntaxEditorLayerManager>();
       // The cast throws if a property is stored under this key with another type. A missing entry
       // yields null.
-      var hintProvider = (SyntaxEditorHintProvider)(mySyntaxEditorDocument)
-        .Properties[typeof(SyntaxEditorHintProvider)];
+      var hintProvider = (SyntaxEditorHintProvider)mySyntaxEditorDocument.Properties[typeof(SyntaxEditorHintProvider)];
       var documentModelChangeListener = new SyntaxEditorDocumentModelChangeListener(lifetime, invocator, document, syntaxEditor,
         gutterManager, tagManager, layerManager, hintProvider, documentMarkupManager);
 

@@ -34,7 +34,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
       var debugInfoFromManager = elementFromManager == null ? null : elementFromManager.Tag as TextControlDebugInfo;
       // The manager's element is read now rather than at notification time, so the name logged may
       // be the editor that is losing focus.
-      myLogList.Add(string.Format("{0} FocusState: {1} CurrentDataContext: {2}", GetCurrentTime(), focused.ToString(), GetTexControlName(debugInfoFromManager)));
+      myLogList.Add(string.Format("{0} FocusState: {1} CurrentDataContext: {2}", GetCurrentTime(), focused, GetTextControlName(debugInfoFromManager)));
     }
 
     public void LogDataContextChange(PropertyChangedEventArgs<ITextControl> args)
@@ -68,8 +68,8 @@ namespace JetBrains.Standalone.TextControl.TextControl
     private void LogManagerChange(PropertyChangedEventArgs<ITextControl> args, string info)
     {
 
-      var @from = args.HasOld ? args.Old as SyntaxEditorTextControl : null;
-      var oldElement = @from == null ? null : @from.VisualElement;
+      var from = args.HasOld ? args.Old as SyntaxEditorTextControl : null;
+      var oldElement = from == null ? null : from.VisualElement;
       var fromDebugInfo = oldElement == null ? null : oldElement.Tag as TextControlDebugInfo;
       var to = args.HasNew ? args.New as SyntaxEditorTextControl : null;
       var newElement = to == null ? null : to.VisualElement;
@@ -77,8 +77,8 @@ namespace JetBrains.Standalone.TextControl.TextControl
       if (fromDebugInfo != null || toDebugInfo != null)
       {
         myLogList.Add(string.Format("{0} {1}: {2} => {3}", GetCurrentTime(), info,
-              mySyntaxEditorView == oldElement ? "Self" : GetTexControlName(fromDebugInfo),
-              mySyntaxEditorView == newElement ? "Self" : GetTexControlName(toDebugInfo)));
+              mySyntaxEditorView == oldElement ? "Self" : GetTextControlName(fromDebugInfo),
+              mySyntaxEditorView == newElement ? "Self" : GetTextControlName(toDebugInfo)));
       }
     }
 
@@ -89,7 +89,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
       return string.Format("{0}: ", System.DateTime.Now.ToString("HH:mm:ss.fffffff"));
     }
 
-    private string GetTexControlName(TextControlDebugInfo from)
+    private string GetTextControlName(TextControlDebugInfo from)
     {
       // A missing debug info prints as "null" so the log line keeps its shape.
       return from != null ? from.myMoniker : "null";

@@ -27,8 +27,6 @@ namespace JetBrains.Standalone.TextControl.TextControl.Actions
 
     public void Execute(IDataContext context, DelegateExecute nextExecute)
     {
-      DocumentCoords coords;
-      
       var textControl = context.GetData(TextControlDataConstants.TEXT_CONTROL);
       if (textControl == null)
         return;
@@ -52,18 +50,18 @@ namespace JetBrains.Standalone.TextControl.TextControl.Actions
         return null;
       };
 
-      Int32<DocLine> line2;
+      Int32<DocLine> enteredLine;
       using (PromptWinForm promptWinForm = new PromptWinForm((IWin32Window) null, "Go to Line", string.Format("Line number (1 - {0:N0})", lineCount), textControl.Caret.Position.Value.ToDocLineColumn().Line.Plus1().ToString(), validate, context.GetComponent<IWindowsHookManager>(), context.GetComponent<FormValidators>(), context.GetComponent<IUIApplication>()))
       {
         // A cancelled dialog leaves the caret where it was.
         if (!promptWinForm.ShowDialog())
           return;
         // Parse cannot fail here because the dialog only accepts text that passed validate.
-        line2 = Int32<DocLine>.Parse(promptWinForm.Value);
+        enteredLine = Int32<DocLine>.Parse(promptWinForm.Value);
       }
       // User input is 1-based and document lines are 0-based. Entering 5 moves to line index 4,
       // column 0.
-      coords = new DocumentCoords(line2.Minus1(), Int32<DocColumn>.O);
+      var coords = new DocumentCoords(enteredLine.Minus1(), Int32<DocColumn>.O);
 
       // Any exception from moving the caret is logged and ignored, so a failed move does not
       // surface to the user.
