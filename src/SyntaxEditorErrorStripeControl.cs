@@ -368,7 +368,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
           double markerCanvasY = GetCanvasY(marker.Position);
           // A hit spans one pixel above the marker's top to two below it, covering the 2-pixel
           // line plus some slack. A marker at canvas y 100 answers to mouse y 99 through 102.
-          if (markerCanvasY - 1 <= mouseY && mouseY <= markerCanvasY + 2)
+          if (markerCanvasY - 1 <= mouseY && mouseY <= markerCanvasY + ERROR_LINE_HEIGHT)
             return marker;
           // The search stops at the first marker below the point, so markers after it in the list
           // are never checked.

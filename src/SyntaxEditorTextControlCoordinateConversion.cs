@@ -52,7 +52,7 @@ namespace JetBrains.Standalone.TextControl.TextControl
 
     public override TextControlLineColumn DocOffset_To_TextControlLineColumn(DocOffsetAndVirtual docoffset)
     {
-      return DocLineColumn_To_TextControlLineColumn(base.DocOffset_To_DocLineColumn(docoffset));
+      return DocLineColumn_To_TextControlLineColumn(DocOffset_To_DocLineColumn(docoffset));
     }
 
     /// <summary>

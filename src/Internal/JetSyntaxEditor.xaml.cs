@@ -6,7 +6,7 @@ namespace JetBrains.Standalone.TextControl.TextControl.Internal
 {
   public partial class JetSyntaxEditor
   {
-    public JetSyntaxEditor() : base()
+    public JetSyntaxEditor()
     {
       InitializeComponent();
     }

@@ -88,11 +88,11 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.HighlightCurrent
       // Each bracket subscribes now and unsubscribes when the lifetime ends.
       lifetime.AddBracket(
         () => view.SelectionChanged += OnSelectionChanged, 
-        () => base.View.SelectionChanged -= OnSelectionChanged);
+        () => View.SelectionChanged -= OnSelectionChanged);
 
       lifetime.AddBracket(
         () => view.TextAreaLayout += OnViewTextAreaLayout, 
-        () => base.View.TextAreaLayout -= OnViewTextAreaLayout);
+        () => View.TextAreaLayout -= OnViewTextAreaLayout);
 
       lifetime.AddBracket(
         () => option.HighlightCurrentLineChanged += OnOptionChanged,
@@ -103,7 +103,7 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.HighlightCurrent
     {
       if (myOption.HighlightCurrentLine)
       {
-        UpdateHighlighter(base.View.SyntaxEditor.Caret, base.View.VisibleViewLines.OfType<ITextViewLine>());
+        UpdateHighlighter(View.SyntaxEditor.Caret, View.VisibleViewLines.OfType<ITextViewLine>());
       }
       else
       {
@@ -123,13 +123,13 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.HighlightCurrent
       // scroll.
       var rectangle = new System.Windows.Shapes.Rectangle
         {
-          Width = 1000000, // hack, but it's show's LineJattern
+          Width = 1000000,
           Height = viewLine.Bounds.Height,
           Fill = myCurrentLineBrush
         };
 
       myCurrentTop = viewLine.Bounds.Top;
-      myCurrentAdornment = base.AdornmentLayer.AddAdornment(
+      myCurrentAdornment = AdornmentLayer.AddAdornment(
         rectangle, 
         new System.Windows.Point(0, myCurrentTop), this);
     }
@@ -162,7 +162,7 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.HighlightCurrent
       if (myCurrentAdornment == null) 
         return;
       
-      base.AdornmentLayer.RemoveAdornment(myCurrentAdornment);
+      AdornmentLayer.RemoveAdornment(myCurrentAdornment);
       myCurrentAdornment = null;
     }
 
@@ -203,7 +203,7 @@ namespace JetBrains.Standalone.TextControl.TextControl.Services.HighlightCurrent
     protected override void OnClosed()
     {
       myLifetimeDefinition.Terminate();
-      base.AdornmentLayer.RemoveAllAdornments();
+      AdornmentLayer.RemoveAllAdornments();
       base.OnClosed();
     }
   }
