@@ -92,12 +92,12 @@ namespace JetBrains.Standalone.TextControl.TextControl
       if (highlighter.AttributeId == null)
       {
         highlighterTags = new HighlighterTags(classificationType, highlighter.Layer, uiElementBuilder,
-                                       highlighter.Attributes.Effect, isLocalTag: true);
+                                              highlighter.Attributes.Effect, isLocalTag: true);
       }
       else
       {
         highlighterTags = new HighlighterTags(classificationType, highlighter.Layer, uiElementBuilder,
-                                       highlighter.Attributes.Effect, isLocalTag: false);
+                                              highlighter.Attributes.Effect, isLocalTag: false);
         // Cached so the next highlighter with the same id reuses these tags; Add would throw on a
         // duplicate id, which the lookup above prevents.
         mySharedHighlighterTags.Add(highlighter.AttributeId, highlighterTags);
